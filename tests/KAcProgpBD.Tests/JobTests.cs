@@ -1,0 +1,10 @@
+namespace KAcProgpBD.Tests
+{
+    using Xunit;
+
+    public class JobTests
+    {
+        [Fact]
+        public void Placeholder() { }
+    }
+}
