@@ -40,6 +40,10 @@ namespace ProgramGatewayServer
             {
                 return "[" + string.Join(", ", items.Select(Show)) + "]";
             }
+            if (value is string)
+            {
+                return "\"" + value + "\"";
+            }
             return value == null ? "null" : value.ToString();
         }
 
