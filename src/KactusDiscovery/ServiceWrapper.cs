@@ -1,6 +1,5 @@
 namespace KactusDiscovery
 {
-    using System;
     using System.ServiceModel;
 
     /// <summary>

@@ -77,6 +77,17 @@ namespace ProgramGatewayServer
             return new object[] { user }.Concat(items ?? new object[0]).ToArray();
         }
 
+        /// <summary>
+        /// The shape shared by EjecutarSQL, Procesar and Progreso.
+        /// </summary>
+        int Reply(string operation, object[] items, out object[] dataOut, out string error)
+        {
+            Call(operation, items);
+            dataOut = Echo(items);
+            error = "";
+            return items.Length;
+        }
+
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Call("ProgramLogin", pDataIN);
@@ -130,26 +141,17 @@ namespace ProgramGatewayServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("EjecutarSQL", pDataIN);
-            pDataOUT = Echo(pDataIN);
-            pStError = "";
-            return pDataIN.Length;
+            return Reply("EjecutarSQL", pDataIN, out pDataOUT, out pStError);
         }
 
         public int Procesar(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Call("Procesar", pDataIn);
-            pDataOut = Echo(pDataIn);
-            pStError = "";
-            return pDataIn.Length;
+            return Reply("Procesar", pDataIn, out pDataOut, out pStError);
         }
 
         public int Progreso(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Call("Progreso", pDataIn);
-            pDataOut = Echo(pDataIn);
-            pStError = "";
-            return pDataIn.Length;
+            return Reply("Progreso", pDataIn, out pDataOut, out pStError);
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
