@@ -51,27 +51,30 @@ namespace KAcProgpBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A connection or timeout failure inside ProgramLogin returns 0 rather than 1, so it
-            // does not throw here; the caller's retry then fails again and that second exception
-            // reaches COM unwrapped.
             int returnServerInit = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 
-            // Only a result of 1 counts as a failed login; any other value lets the retry go
-            // ahead.
-            if (returnServerInit == 1)
+            // A result of 1 is a refused login; a connection or timeout failure inside
+            // ProgramLogin returns 0 with g_data_out set to 0 instead of an array. Both stop the
+            // retry.
+            if (returnServerInit == 1 || g_data_out is int)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
         /// <summary>
-        /// Must be called before any other member. Each call makes a new channel and drops the old
-        /// one without closing it.
+        /// Must be called before any other member. Each call makes a new channel and aborts the old
+        /// one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
 
             com = new ServiceWrapper<IProgramGatewayService>(valueA, valueB).Channel;
         }
@@ -82,9 +85,10 @@ namespace KAcProgpBD
 
         #region Lado de datos
         /// <summary>
-        /// Connection loss and timeout both trigger one new login and one retry; the retry sits
-        /// inside a catch block, so its own failure is not converted to a COMException. A null
-        /// result becomes DBNull so the COM side gets a Null variant rather than Empty.
+        /// Connection loss triggers one new login and one retry; a timeout is not retried, as the
+        /// server may already have applied the delta. The retry sits inside a catch block, so its
+        /// own failure is not converted to a COMException. A null result becomes DBNull so the COM
+        /// side gets a Null variant rather than Empty.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -113,15 +117,9 @@ namespace KAcProgpBD
                 }
                 return data;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                {
-                    return DBNull.Value;
-                }
-                return data;
+                throw new System.Runtime.InteropServices.COMException((ex.GetType()).FullName + Message);
             }
             catch (Exception ex)
             {
@@ -567,9 +565,10 @@ namespace KAcProgpBD
         }
 
         /// <summary>
-        /// Connection loss and timeout trigger one new login and one retry. The input is cast again
-        /// inside the catch; if the failure was the first cast, the matching catch is the generic
-        /// one, so this only repeats for transport errors.
+        /// Connection loss triggers one new login and one retry; a timeout is not retried, as the
+        /// server may already have run the statement. The input is cast again inside the catch; if
+        /// the failure was the first cast, the matching catch is the generic one, so this only
+        /// repeats for a lost connection.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -595,14 +594,9 @@ namespace KAcProgpBD
                 pDataOUT = arrDataOUT;
                 return resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] arrDataIN = (object[])pDataIN;
-                object[] arrDataOUT;
-                int resultado = com.EjecutarSQL(arrDataIN, out arrDataOUT, out pStError);
-                pDataOUT = arrDataOUT;
-                return resultado;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -648,8 +642,7 @@ namespace KAcProgpBD
         }
 
         /// <summary>
-        /// Retried once after a new login on connection loss or timeout, in the same way as
-        /// EjecutarSQL.
+        /// Retried once after a new login on connection loss or timeout.
         /// </summary>
         public int Progreso(object pDataIn, out object pDataOut, out string pStError)
         {
@@ -691,8 +684,8 @@ namespace KAcProgpBD
         }
 
         /// <summary>
-        /// A faulted WCF channel throws from Close, so it is aborted instead. Only the current
-        /// channel is released; earlier ones made by Set_Appserver are not.
+        /// A faulted WCF channel throws from Close, so it is aborted instead. Earlier channels were
+        /// already aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {

@@ -120,6 +120,8 @@ namespace KAcProgpBD.Tests
             Login("ana");
             Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana", "select 1" }, dataOut);
+            Reopen();
+            Assert.Equal("System.TimeoutException  " + Expired, Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update" }, out dataOut, out error)).Message);
         }
 
         [Fact]
@@ -145,6 +147,8 @@ namespace KAcProgpBD.Tests
             int errorCount;
             Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("dsp", "delta", -1, out errorCount, ref ownerData));
             Assert.Equal(0, errorCount);
+            Reopen();
+            Assert.Equal("System.TimeoutException" + Expired, Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dsp", "delta", -1, out errorCount, ref ownerData)).Message);
         }
 
         [Fact]
@@ -203,8 +207,8 @@ namespace KAcProgpBD.Tests
         {
             Login("ana");
             Reopen();
-            Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-            Assert.Equal(new object[] { "ana", "select 1" }, dataOut);
+            Assert.Equal(1, server.Progreso(new object[] { "job" }, out dataOut, out error));
+            Assert.Equal(new object[] { "ana", "job" }, dataOut);
         }
 
         [Fact]
@@ -261,14 +265,8 @@ namespace KAcProgpBD.Tests
             Login("ana");
             int count;
             Reopen();
-            Assert.Equal(1, server.Progreso(new object[] { "job" }, out dataOut, out error));
-            Assert.Equal(new object[] { "ana", "job" }, dataOut);
-            Reopen();
             object parameters = "01";
             Assert.Equal("AS_GetRecords dsp: [\"select\", [\"01\"]]", server.AS_GetRecords("dsp", -1, out count, 0, "select", ref parameters, ref ownerData));
-            Reopen();
-            Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("dsp", "delta", -1, out count, ref ownerData));
-            Assert.Contains("AS_ApplyUpdates (ana)", printed.ToString());
         }
 
         [Fact]
@@ -304,7 +302,7 @@ namespace KAcProgpBD.Tests
         {
             Login("");
             Reopen();
-            COMException e = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
+            COMException e = Assert.Throws<COMException>(() => server.Progreso(new object[] { "job" }, out dataOut, out error));
             Assert.Equal("Login refused: no user given", e.Message);
         }
         #endregion
