@@ -12,7 +12,7 @@ namespace KAcProgpBD.Tests
     /// <summary>
     /// Drives KAcProgp as a COM client does, against the stand-in server hosted on a loopback port.
     /// </summary>
-    public class JobTests : IDisposable
+    public class KAcProgpTests : IDisposable
     {
         const string Expired = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         string port;
@@ -23,7 +23,7 @@ namespace KAcProgpBD.Tests
         string error;
         object ownerData = "owner";
 
-        public JobTests()
+        public KAcProgpTests()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -53,7 +53,7 @@ namespace KAcProgpBD.Tests
             host = ProgramGatewayService.Open(port);
         }
 
-        #region Jobs
+        #region Members
         [Fact]
         public void SetAppserverConnectsToTheServer()
         {
