@@ -36,8 +36,8 @@ namespace KAcProgpBD
         /// Endpoint arguments from the last Set_Appserver, reused by InicializaServer to rebuild
         /// the channel.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KAcProgp()
         {
@@ -50,7 +50,7 @@ namespace KAcProgpBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             int returnServerInit = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 
             // A result of 1 is a refused login; a connection or timeout failure inside
@@ -68,8 +68,8 @@ namespace KAcProgpBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             if (com != null)
             {
