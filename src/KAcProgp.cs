@@ -516,9 +516,7 @@ namespace KAcProgpBD
             {
                 object[] arrDataIN = (object[])pDataIN;
                 
-                int resultado = com.GenerarRMT(arrDataIN);
-                
-                return resultado;
+                return com.GenerarRMT(arrDataIN);
             }
             catch (FaultException e)
             {
